@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Scrolls the material texture horizontally to animate the bar; the on flag is not consulted.
+/// </summary>
+public class LoadingBarAnimator : MonoBehaviour
+{
+	public float scrollSpeed;
+	float offset = 0f;
+	Material _material;
+	public bool on = true;
+
+	void Awake()
+	{
+		_material = GetComponent<Renderer>().material;
+	}
+
+	void Update()
+	{
+		float offset = scrollSpeed * Time.deltaTime;
+		this.offset += offset;
+		_material.mainTextureOffset = new Vector2(this.offset, 0);
+	}
+}

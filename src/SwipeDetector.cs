@@ -1,0 +1,37 @@
+using System;
+using UnityEngine;
+
+public class SwipeDetector : MonoBehaviour
+{
+    public float horizontalSwipeLength;
+    public float verticalSwipeLength;
+
+    public Action OnHirizontalSwipeRight;
+    public Action OnHirizontalSwipeLeft;
+
+    Vector3 startSwipePos;
+
+    /// <summary>
+    /// Swipe is measured from press to release; only horizontal distance beyond
+    /// horizontalSwipeLength counts.
+    /// </summary>
+    public void OnMouseDown()
+    {
+        startSwipePos = Input.mousePosition;
+    }
+
+    public void OnMouseUp()
+    {
+        // Positive difference means the pointer moved left.
+        if (startSwipePos.x - Input.mousePosition.x > horizontalSwipeLength)
+        {
+            if (OnHirizontalSwipeLeft != null)
+                OnHirizontalSwipeLeft();
+        }
+        if (startSwipePos.x - Input.mousePosition.x < -1 * horizontalSwipeLength)
+        {
+            if (OnHirizontalSwipeRight != null)
+                OnHirizontalSwipeRight();
+        }
+    }
+}
