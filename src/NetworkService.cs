@@ -34,7 +34,7 @@ public class NetworkService : INetworkService
                 }
             }
             if (onComplete != null)
-                onComplete(result, resp);
+                onComplete(result, new NetworkResponse(resp));
         });
 
         request.AddField("api_token", Config.API_TOKEN);
