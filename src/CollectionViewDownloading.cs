@@ -29,14 +29,14 @@ public class CollectionViewDownloading : MonoBehaviour
 	{
 		_onCompleted = onCompleted;
 		_currentProgress = 0;
+		_smartProgressIsFinished = false;
 		_imageProgressFill.fillAmount = 0;
 	}
 
 	public void UpdateProgress(float amount)
 	{
-		// Progress added before the scripted fill ends is kept and applied on the next update
-		// after it ends.
-		_currentProgress += (float)Math.Round(amount * 0.25, 2);
+		// Progress added before the scripted fill ends is applied when it ends.
+		_currentProgress += amount * 0.25f;
 
 		if (!_smartProgressIsFinished)
 			return;
@@ -45,7 +45,7 @@ public class CollectionViewDownloading : MonoBehaviour
 
 		_imageProgressFill.DOFillAmount(_currentProgress, 1.5f).Play().OnComplete(delegate
 		{
-			if (_imageProgressFill.fillAmount >= 1)
+			if (_imageProgressFill.fillAmount >= 1 || Mathf.Approximately(_imageProgressFill.fillAmount, 1))
 			{
 				SetVisible(false);
 				if (_onCompleted != null)
@@ -68,6 +68,7 @@ public class CollectionViewDownloading : MonoBehaviour
 			_imageProgressFill.DOFillAmount(_currentProgress, 3).SetDelay(2).Play().OnComplete(delegate
 				{
 					_smartProgressIsFinished = true;
+					UpdateProgress(0);
 				});
 		});
 

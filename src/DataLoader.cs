@@ -515,8 +515,7 @@ public class DataLoader
 
 	/// <summary>
 	/// Completes after three callbacks: xml, dat and either the bundle or a synthetic success for
-	/// child effects. Only the last callback's result is passed on, so an earlier failure can be
-	/// reported as success.
+	/// child effects; a failure of any of them fails the effect.
 	/// </summary>
 	public void DownloadEffectAssets(EffectData effect, Action<bool> onCompleted)
 	{
@@ -527,13 +526,15 @@ public class DataLoader
 
 		int maxCallback = 3;
 		int currentAmount = 0;
+		bool allSucceeded = true;
 
 		Action<bool> OnComplete = delegate (bool result)
 		{
 			currentAmount++;
+			allSucceeded &= result;
 			if (maxCallback == currentAmount)
 				if (onCompleted != null)
-					onCompleted(result);
+					onCompleted(allSucceeded);
 		};
 
 		url = string.Format(NetworkRequests.GetDataXml, Config.APP_ID, "effects", effect.id);

@@ -32,6 +32,7 @@ public class OtherAppsView : AbstractUIView
 
 	private void OpenLink(string link)
 	{
+		Application.OpenURL(link);
 	}
 
 	private string GetLinkByIndex(int index)

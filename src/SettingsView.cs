@@ -106,6 +106,7 @@ public class SettingsView : AbstractUIView
 			var effects = AppController.Instance.GetEffectsByCollectionId(collection.id);
 			foreach (var effect in effects)
 			{
+				effect.isDownloaded = false;
 				if(Directory.Exists(Config.COLLECTIONS_PATH + "/" + collection.id + "/" + effect.id))
 					Directory.Delete(Config.COLLECTIONS_PATH + "/" + collection.id + "/" + effect.id, true);
 			}

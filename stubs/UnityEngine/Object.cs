@@ -18,7 +18,7 @@ namespace UnityEngine
     public class Object
     {
         internal bool destroyed;
-        public string name { get; set; }
+        public virtual string name { get; set; }
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
@@ -76,7 +76,6 @@ namespace UnityEngine
         internal void Attach(Component c)
         {
             c.gameObject = this;
-            c.name = name;
             components.Add(c);
             Engine.components.Add(c);
         }
@@ -103,6 +102,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
+        public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public string tag { get; set; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
