@@ -33,6 +33,7 @@ public class LanguageView : AbstractUIView
 	public void SwitchLanguage(int i)
 	{
 		Language.SwitchLanguage (GetLangCodeByIndex (i));
+		SendMessageUpwards ("ChangedLanguage", Language.CurrentLanguage ());
 		Hide();
 		UpdateLanguage ();
 	}

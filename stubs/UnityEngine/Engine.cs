@@ -19,7 +19,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         internal static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         internal static readonly AutoResetEvent postedSignal = new AutoResetEvent(false);
-        internal static int busy;
+        internal static int busy, generation;
         internal static bool building;
         internal static Action sceneBuilder;
         internal static int sceneToLoad = -1;
@@ -257,6 +257,7 @@ namespace UnityEngine
             Engine.assets.Clear();
             while (Engine.posted.TryDequeue(out _)) { }
             Engine.sceneToLoad = -1;
+            Engine.generation++;
             Time.time = 0;
             QuitRequested = false;
             Exceptions.Clear();
@@ -265,9 +266,11 @@ namespace UnityEngine
             Vuforia.StateManager.Reset();
         }
 
+        /// <summary>Runs the action on the main loop in the next frame, unless the host reset in between.</summary>
         internal static void Post(Action action)
         {
-            Engine.posted.Enqueue(action);
+            int generation = Engine.generation;
+            Engine.posted.Enqueue(() => { if (generation == Engine.generation) action(); });
             Engine.postedSignal.Set();
         }
     }

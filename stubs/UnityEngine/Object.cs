@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -106,6 +107,17 @@ namespace UnityEngine
         public string tag { get; set; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+
+        /// <summary>Calls the named one-argument method on every component of this object and its parents.</summary>
+        public void SendMessageUpwards(string methodName, object value)
+        {
+            for (var t = transform; t != null; t = t.parent)
+                foreach (var c in t.gameObject.components.ToList())
+                {
+                    var m = c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { value.GetType() }, null);
+                    if (m != null) Engine.Run(() => m.Invoke(c, new[] { value }));
+                }
+        }
     }
 
     public class Transform : Component, IEnumerable
