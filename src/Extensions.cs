@@ -9,7 +9,7 @@ public static class Extensions
 	/// </summary>
 	public static bool IsEmail(string email)
 	{
-		return email != null && Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+		return Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 	}
 
 	/// <summary>

@@ -1,8 +1,7 @@
 using BestHTTP;
 
 /// <summary>
-/// Hands a BestHTTP response on as an INetworkResponse; a request that could not be made has no
-/// response, and then no text.
+/// Hands a BestHTTP response on as an INetworkResponse.
 /// </summary>
 public class NetworkResponse : INetworkResponse
 {
@@ -15,6 +14,6 @@ public class NetworkResponse : INetworkResponse
 
 	public string DataAsText
 	{
-		get { return _response == null ? null : _response.DataAsText; }
+		get { return _response.DataAsText; }
 	}
 }

@@ -104,7 +104,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get; set; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 
@@ -120,18 +119,16 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform _parent;
         [field: SerializeField] public Vector3 localPosition { get; set; }
         [field: SerializeField] public Vector3 localScale { get; set; } = Vector3.one;
-        [field: SerializeField] public Quaternion localRotation { get; set; } = Quaternion.identity;
 
         public Vector3 position { get { return localPosition; } set { localPosition = value; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         public Transform parent { get { return _parent; } set { SetParent(value); } }
 

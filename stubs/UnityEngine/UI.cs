@@ -19,8 +19,6 @@ namespace UnityEngine.Events
             copy.listeners = listeners.Select(map).ToList();
             return copy;
         }
-
-        public int listenerCount { get { return listeners.Count; } }
     }
 
     public class UnityEvent : UnityEventBase
