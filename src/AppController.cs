@@ -350,7 +350,8 @@ public class AppController : MonoBehaviour
     void SendToken(string token) {
 
         HTTPRequest request = new HTTPRequest(new Uri("https://backend.example/api/v1/devices/create"), HTTPMethods.Post, delegate (HTTPRequest originalRequest, HTTPResponse response) {
-            Debug.Log(response.StatusCode);
+            if (response != null)
+                Debug.Log(response.StatusCode);
         });
 
         request.AddField("device[token]", token);

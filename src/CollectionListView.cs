@@ -52,7 +52,7 @@ public class CollectionListView : AbstractUIView
 				GetSpriteByUrl(path, sprite =>
 				{
 					container.SetImagePicture(sprite);
-					if(_amountDownloadingPictures == collections.Count)
+					if(_amountDownloadingPictures == _collectionsView.Count)
 					{
 						if(_onCompleted != null)
 						{
@@ -77,6 +77,11 @@ public class CollectionListView : AbstractUIView
 				t2.localPosition = container.transform.localPosition + Vector3.down * containerOffset * currentIndex + Vector3.down * topOffset; 
 				currentIndex++;
 			}
+		}
+
+		if(_collectionsView.Count == 0 && _onCompleted != null)
+		{
+			_onCompleted();
 		}
 	}
 

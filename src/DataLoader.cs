@@ -85,12 +85,11 @@ public class DataLoader
 	{
 		List<EffectData> effects = _appModel.Effects.Values.Where(x => x.collection_id == collection.id && x.isDownloaded == false).ToList();
 
-		int maxCallBacks = effects.Count;
+		// With no pending effects one synthetic success completes the download.
+		int maxCallBacks = Math.Max(effects.Count, 1);
 		int currentCallBacks = 0;
 
-		// With no pending effects this is 1f / 0 = Infinity and no callback ever fires, so
-		// onCompleted is never called.
-		float amountProgreesByEffect = 1f / effects.Count;
+		float amountProgreesByEffect = 1f / maxCallBacks;
 
 		Action<bool> onEffectAssetsDownloaded = delegate (bool result)
 		{
@@ -126,6 +125,9 @@ public class DataLoader
 		{
 			DownloadEffectAssets(effect, onEffectAssetsDownloaded);
 		}
+
+		if (effects.Count == 0)
+			onEffectAssetsDownloaded(true);
 	}
 
 

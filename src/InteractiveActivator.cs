@@ -68,9 +68,8 @@ public class InteractiveActivator : MonoBehaviour
 
 	private void OnMouseDown()
 	{
-		// Unlike Update this indexes without a length check, so a tap while no clip is playing
-		// throws.
-		if (this.animator.GetCurrentAnimatorClipInfo(0)[0].clip.name == "Take 002")
+		// As in Update, the clip array can be empty during transitions.
+		if (this.animator.GetCurrentAnimatorClipInfo(0).Length > 0 && this.animator.GetCurrentAnimatorClipInfo(0)[0].clip.name == "Take 002")
 		{
 			// The clip is picked before the increment, so audioClips needs at least as many
 			// entries as animations.

@@ -98,6 +98,7 @@ public class ScreenShotController : MonoBehaviour
 		{
 			System.IO.File.WriteAllBytes(ANDROID_GALLARY_PATH + filename, bytes);
 		}
+		Destroy(screenShot);
 
 		_capture.refreshGalleryPrefab.GetComponent<RefreshGalleryWrapper>().RefreshGallery(ANDROID_GALLARY_PATH + filename);
 

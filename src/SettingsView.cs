@@ -116,7 +116,7 @@ public class SettingsView : AbstractUIView
 	
 	private float CalculateCacheSize()
 	{
-		var  size = 0;
+		var  size = 0L;
 		
 		var collections = AppController.Instance.GetCollectionsList();
 		foreach (var collection in collections) 
@@ -125,7 +125,7 @@ public class SettingsView : AbstractUIView
 			foreach (var effect in effects)
 			{
 				if(Directory.Exists(Config.COLLECTIONS_PATH + "/" + collection.id + "/" + effect.id))
-					size += (int)Extensions.DirectorySize(new DirectoryInfo(Config.COLLECTIONS_PATH + "/" + collection.id + "/" + effect.id));
+					size += Extensions.DirectorySize(new DirectoryInfo(Config.COLLECTIONS_PATH + "/" + collection.id + "/" + effect.id));
 			}
 		}
 

@@ -56,10 +56,12 @@ public class SoundManager : MonoBehaviour
         {
             //Then destroy this. This enforces our singleton pattern, meaning there can only ever be one instance of a GameManager.
             Destroy(gameObject);
+            return;
         }
         //Sets this to not be destroyed when reloading scene
         DontDestroyOnLoad(gameObject);
-        _clips = new List<AudioClip>();
+        if (_clips == null)
+            _clips = new List<AudioClip>();
 
         if (PlayerPrefs.HasKey("SfxVolume")) 
         {

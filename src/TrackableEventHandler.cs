@@ -82,6 +82,7 @@ public class TrackableEventHandler : MonoBehaviour, ITrackableEventHandler
         _status = newStatus;
         if (newStatus == TrackableBehaviour.Status.TRACKED)
         {
+            _timer = timeToRemove;
             if (trackableEventHandler != null && trackableEventHandler != this)
             {
                 trackableEventHandler.StopAllCoroutines();
@@ -126,6 +127,7 @@ public class TrackableEventHandler : MonoBehaviour, ITrackableEventHandler
                 OnTrackingFound();
                 www.assetBundle.Unload(false);
             }
+            www.Dispose();
         }
 		
 		FirstRevivalCompleted = true;

@@ -23,6 +23,11 @@ public class JobTests
             Assert.Contains("Sound: Music", app.Output);
             Assert.Contains("IAPProduct com.example.arapp.space", app.Output);
             Assert.Empty(UnityEngine.EngineHost.Exceptions);
+
+            File.WriteAllText(app.ContentFile("../5.json"), "{ \"collections\": [], \"effects\": [] }");
+            app.Restart(false);
+            app.Until(() => app.Has("CollectionListView") && !app.Has("LoaderView"));
+            Assert.False(app.Has("CollectionView(Clone)"));
         }
     }
 
