@@ -1,5 +1,5 @@
 /// <summary>
-/// Sounds played through SoundManager; each name is a clip under Resources/Sound.
+/// Sounds played through SoundManager; each name is a clip in its list or under Resources/Sound.
 /// </summary>
 public enum eSounds
 {
