@@ -111,7 +111,7 @@ public class AppController : MonoBehaviour
         _dataLoader.UpdatingFinished += DataLoader_UpdatingFinished;
         _dataLoader.DataDownloading += DataLoader_DataDownloading;
         _dataLoader.DownloadingAborted += DataLoader_DownloadingAborted;
-        _dataLoader.ServerUnavailable += DataLoader_ServerUnvailable;
+        _dataLoader.ServerUnavailable += DataLoader_ServerUnavailable;
 
 
         // GCM Initialization
@@ -131,7 +131,7 @@ public class AppController : MonoBehaviour
         _dataLoader.UpdatingFinished -= DataLoader_UpdatingFinished;
         _dataLoader.DataDownloading -= DataLoader_DataDownloading;
         _dataLoader.DownloadingAborted -= DataLoader_DownloadingAborted;
-        _dataLoader.ServerUnavailable -= DataLoader_ServerUnvailable;
+        _dataLoader.ServerUnavailable -= DataLoader_ServerUnavailable;
 
         _dataLoader.Release();
         _vuforiaController.Release();
@@ -393,7 +393,7 @@ public class AppController : MonoBehaviour
         _collectionListView.RefreshCollectionsView();
     }
 
-    private void DataLoader_ServerUnvailable()
+    private void DataLoader_ServerUnavailable()
     {
         AbstractUIView it = DialogFactory.CreateServerUnavailable(TransformCanvas);
         _loaderView.Hide();

@@ -121,7 +121,7 @@ public class CollectionListView : AbstractUIView
 		}
 	}
 
-	//EVENT METGODS
+	//EVENT METHODS
 	public void OnGift()
 	{
 		_giftView.Show ();
@@ -130,9 +130,9 @@ public class CollectionListView : AbstractUIView
 	//SERVICE METHODS
 	private void GetSpriteByUrl(string url, System.Action<Sprite> onCompleted)
 	{
-		StartCoroutine (CreatSprite (url, onCompleted));
+		StartCoroutine (CreateSprite (url, onCompleted));
 	}
-	IEnumerator CreatSprite(string url, System.Action<Sprite> onCompleted)
+	IEnumerator CreateSprite(string url, System.Action<Sprite> onCompleted)
 	{
 		WWW www = new WWW(url);
 		

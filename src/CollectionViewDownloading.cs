@@ -19,7 +19,7 @@ public class CollectionViewDownloading : MonoBehaviour
 
 	private Action _onCompleted;
 
-	#region Public Mehtods
+	#region Public Methods
 	public void SetVisible(bool isVisible)
 	{
 		this.gameObject.SetActive(isVisible);

@@ -58,7 +58,7 @@ public class DataLoader
 		_networkService.ServerUnavailable = ServerUnavailable;
 
 		_vuforiaController = AppController.Instance.VuforiaController;
-		_vuforiaController.VuforiaInitilized += VuforiaController_VuforiaInitialized;
+		_vuforiaController.VuforiaInitialized += VuforiaController_VuforiaInitialized;
 	}
 
 	public void Release()
@@ -66,7 +66,7 @@ public class DataLoader
 		ConfigsLoaded -= DataLoader_ConfigsLoaded;
 		LocalDataUpdated -= DataLoader_DataUpdated;
 
-		_vuforiaController.VuforiaInitilized -= VuforiaController_VuforiaInitialized;
+		_vuforiaController.VuforiaInitialized -= VuforiaController_VuforiaInitialized;
 		_vuforiaController = null;
 
 		_appModel = null;
@@ -89,7 +89,7 @@ public class DataLoader
 		int maxCallBacks = Math.Max(effects.Count, 1);
 		int currentCallBacks = 0;
 
-		float amountProgreesByEffect = 1f / maxCallBacks;
+		float amountProgressByEffect = 1f / maxCallBacks;
 
 		Action<bool> onEffectAssetsDownloaded = delegate (bool result)
 		{
@@ -99,7 +99,7 @@ public class DataLoader
 				// collection; later results from other effects still arrive.
 				OnDownloadingAborted(delegate
 				{
-					VerificationEfffect(collection);
+					VerificationEffect(collection);
 				});
 
 				return;
@@ -108,14 +108,14 @@ public class DataLoader
 			currentCallBacks++;
 
 			if (onUpdate != null)
-				onUpdate(amountProgreesByEffect);
+				onUpdate(amountProgressByEffect);
 
 			if (currentCallBacks != maxCallBacks)
 				return;
 
 			// Re-verifies from the model so isValid and isDownloaded reflect the files actually
 			// written.
-			VerificationEfffect(_appModel.Collections[collection.id]);
+			VerificationEffect(_appModel.Collections[collection.id]);
 
 			if (onCompleted != null)
 				onCompleted();
@@ -436,7 +436,7 @@ public class DataLoader
 				continue;
 			}
 
-			VerificationEfffect(item);
+			VerificationEffect(item);
 		}
 
 
@@ -474,7 +474,7 @@ public class DataLoader
 	/// also its bundle, are present; any gap clears the collection's isValid and deletes that
 	/// effect folder.
 	/// </summary>
-	private void VerificationEfffect(CollectionData collection)
+	private void VerificationEffect(CollectionData collection)
 	{
 		List<EffectData> effects = _appModel.Effects.Values.Where(x => x.collection_id == collection.id).ToList();
 
@@ -617,12 +617,12 @@ public class DataLoader
 		string url = string.Format(NetworkRequests.GetServerStatus, Config.APP_ID);
 
 		_networkService.SendRequest(url,
-			delegate (bool isSuccess, INetworkResponse responce)
+			delegate (bool isSuccess, INetworkResponse response)
 			{
 				bool result = false;
 				if (isSuccess)
 				{
-					ResponceServerStatus serverStatus = JsonConvert.DeserializeObject<ResponceServerStatus>(responce.DataAsText);
+					ResponceServerStatus serverStatus = JsonConvert.DeserializeObject<ResponceServerStatus>(response.DataAsText);
 					result = serverStatus.status;
 				}
 

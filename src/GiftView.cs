@@ -9,7 +9,7 @@ public class GiftView : AbstractUIView {
 
 	public Color rigthEmailColor;
 	
-	private bool _blockEmailSander = false;
+	private bool _blockEmailSender = false;
 
 	void Awake()
 	{
@@ -28,7 +28,7 @@ public class GiftView : AbstractUIView {
 	public override void Hide ()
 	{
 		gameObject.SetActive (false);
-		_blockEmailSander = false;
+		_blockEmailSender = false;
 	}
 	
 	public override void UpdateView ()
@@ -39,7 +39,7 @@ public class GiftView : AbstractUIView {
 	//EVENT METHODS
 	public void OnSend()
 	{
-		if (_blockEmailSander == false)
+		if (_blockEmailSender == false)
 		{
 			if (Extensions.IsEmail(emailField.text) == false)
 			{
@@ -58,7 +58,7 @@ public class GiftView : AbstractUIView {
 	//SERVICE METHODS
 	private void SendEmail()
 	{
-		_blockEmailSander = true;
+		_blockEmailSender = true;
 		
 		var  request = new BestHTTP.HTTPRequest(new Uri("https://admin.example/api/v1/send_email/create"), BestHTTP.HTTPMethods.Post, (request1, response) =>
 		                              {
@@ -74,7 +74,7 @@ public class GiftView : AbstractUIView {
 				DialogFactory.CreateNotificationNoInternetConnection(transform.parent).Show();
 			}
 			
-			_blockEmailSander = false;
+			_blockEmailSender = false;
 		});
 		
 		request.AddField ("email",emailField.text);

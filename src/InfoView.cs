@@ -40,8 +40,8 @@ public class InfoView : AbstractUIView
 	{
 
 		SetToggleIndex (0);
-		swipeDetector.OnHirizontalSwipeLeft += OnHirizontalSwipeLeft;
-		swipeDetector.OnHirizontalSwipeRight += OnHirizontalSwipeRight;
+		swipeDetector.OnHorizontalSwipeLeft += OnHorizontalSwipeLeft;
+		swipeDetector.OnHorizontalSwipeRight += OnHorizontalSwipeRight;
 		
 		_index = 0;
 		container.transform.localPosition = Vector3.zero;
@@ -50,11 +50,11 @@ public class InfoView : AbstractUIView
 
 	private void OnDisable()
 	{
-		swipeDetector.OnHirizontalSwipeLeft -= OnHirizontalSwipeLeft;
-		swipeDetector.OnHirizontalSwipeRight -= OnHirizontalSwipeRight;
+		swipeDetector.OnHorizontalSwipeLeft -= OnHorizontalSwipeLeft;
+		swipeDetector.OnHorizontalSwipeRight -= OnHorizontalSwipeRight;
 	}
 	
-	private void OnHirizontalSwipeRight()
+	private void OnHorizontalSwipeRight()
 	{
 		if (_index > 0) 
 		{
@@ -64,7 +64,7 @@ public class InfoView : AbstractUIView
 		SetToggleIndex (_index);
 	}
 
-	private void OnHirizontalSwipeLeft()
+	private void OnHorizontalSwipeLeft()
 	{
 		if (_index < containers.Count - 1) 
 		{

@@ -34,7 +34,7 @@ public class ScreenShotController : MonoBehaviour
 	[Space(10f)]
 	private CaptureAndSave _capture;
 
-	private static string ANDROID_GALLARY_PATH = "/storage/emulated/0/DCIM";
+	private static string ANDROID_GALLERY_PATH = "/storage/emulated/0/DCIM";
 
 	private static string ScreenShotName(int width, int height)
 	{
@@ -90,17 +90,17 @@ public class ScreenShotController : MonoBehaviour
 
 		// Writes straight into DCIM when that folder exists; otherwise hands the texture to the
 		// capture plugin.
-		if (!System.IO.Directory.Exists(ANDROID_GALLARY_PATH))
+		if (!System.IO.Directory.Exists(ANDROID_GALLERY_PATH))
 		{
 			_capture.SaveTextureToGallery(screenShot);
 		}
 		else
 		{
-			System.IO.File.WriteAllBytes(ANDROID_GALLARY_PATH + filename, bytes);
+			System.IO.File.WriteAllBytes(ANDROID_GALLERY_PATH + filename, bytes);
 		}
 		Destroy(screenShot);
 
-		_capture.refreshGalleryPrefab.GetComponent<RefreshGalleryWrapper>().RefreshGallery(ANDROID_GALLARY_PATH + filename);
+		_capture.refreshGalleryPrefab.GetComponent<RefreshGalleryWrapper>().RefreshGallery(ANDROID_GALLERY_PATH + filename);
 
 		yield return null;
 	}

@@ -78,10 +78,10 @@ public class SoundManager : MonoBehaviour
         if (sound == eSounds.Invalid) return;
         AudioClip clip = null;
 
-        List<AudioClip> findedClips = _clips.Where(x => x.name == sound.ToString()).ToList();
-        if (findedClips.Count > 0)
+        List<AudioClip> foundClips = _clips.Where(x => x.name == sound.ToString()).ToList();
+        if (foundClips.Count > 0)
         {
-            clip = findedClips[0];
+            clip = foundClips[0];
         }
         else
         {
@@ -104,10 +104,10 @@ public class SoundManager : MonoBehaviour
     {
         AudioClip clip = null;
 
-        List<AudioClip> findedClips = _clips.Where(x => x.name == sound.ToString()).ToList();
-        if (findedClips.Count > 0)
+        List<AudioClip> foundClips = _clips.Where(x => x.name == sound.ToString()).ToList();
+        if (foundClips.Count > 0)
         {
-            clip = findedClips[0];
+            clip = foundClips[0];
         }
         else
         {

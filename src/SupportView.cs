@@ -11,7 +11,7 @@ public class SupportView : AbstractUIView
 	[SerializeField] private Text 		wrongMessageSizeLabel;
 	[Space(10)] public Color wrongEmailColor;
 	
-	private bool _blockEmailSander = false;
+	private bool _blockEmailSender = false;
 	
 	private Color rigthEmailColor;
 
@@ -29,7 +29,7 @@ public class SupportView : AbstractUIView
 		emailField.text = string.Empty;
 		messageField.text = string.Empty;
 		
-		_blockEmailSander = false;
+		_blockEmailSender = false;
 	}
 
 	public override void Init(object[] p)
@@ -54,7 +54,7 @@ public class SupportView : AbstractUIView
 	//EVENT METHODS
 	public void OnSend()
 	{
-		if (_blockEmailSander == false)
+		if (_blockEmailSender == false)
 		{
 			if (Extensions.IsEmail(emailField.text) == false)
 			{
@@ -86,7 +86,7 @@ public class SupportView : AbstractUIView
 	//SERVICE METHODS
 	private void SendEmail()
 	{
-		_blockEmailSander = true;
+		_blockEmailSender = true;
 		
 		var  request = new BestHTTP.HTTPRequest(new Uri("https://admin.example/technical_support/create"), BestHTTP.HTTPMethods.Post, (request1, response) =>
 		{
@@ -103,7 +103,7 @@ public class SupportView : AbstractUIView
 				DialogFactory.CreateNotificationNoInternetConnection(transform.parent).Show();
 			}
 			
-			_blockEmailSander = false;
+			_blockEmailSender = false;
 		});
 
 		request.AddField ("email",emailField.text);

@@ -6,8 +6,8 @@ public class SwipeDetector : MonoBehaviour
     public float horizontalSwipeLength;
     public float verticalSwipeLength;
 
-    public Action OnHirizontalSwipeRight;
-    public Action OnHirizontalSwipeLeft;
+    public Action OnHorizontalSwipeRight;
+    public Action OnHorizontalSwipeLeft;
 
     Vector3 startSwipePos;
 
@@ -25,13 +25,13 @@ public class SwipeDetector : MonoBehaviour
         // Positive difference means the pointer moved left.
         if (startSwipePos.x - Input.mousePosition.x > horizontalSwipeLength)
         {
-            if (OnHirizontalSwipeLeft != null)
-                OnHirizontalSwipeLeft();
+            if (OnHorizontalSwipeLeft != null)
+                OnHorizontalSwipeLeft();
         }
         if (startSwipePos.x - Input.mousePosition.x < -1 * horizontalSwipeLength)
         {
-            if (OnHirizontalSwipeRight != null)
-                OnHirizontalSwipeRight();
+            if (OnHorizontalSwipeRight != null)
+                OnHorizontalSwipeRight();
         }
     }
 }

@@ -7,7 +7,7 @@ using Vuforia;
 
 public class VuforiaController
 {
-    public Action  VuforiaInitilized;
+    public Action  VuforiaInitialized;
 
     #region PRIVATE_MEMBER_VARIABLES
 
@@ -47,7 +47,7 @@ public class VuforiaController
             _objectTracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
             CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO);
             _isInitialized = true;
-            OnVuforiaInitilized();
+            OnVuforiaInitialized();
         });
         _appModel = AppController.Instance.AppModel;
     }
@@ -142,10 +142,10 @@ public class VuforiaController
 
     #endregion // PUBLIC_METHODS
 
-    void OnVuforiaInitilized()
+    void OnVuforiaInitialized()
     {
-        if (VuforiaInitilized != null)
-            VuforiaInitilized();
+        if (VuforiaInitialized != null)
+            VuforiaInitialized();
     }
 
     public void SwitchCamera(CameraDevice.CameraDirection cameraDirection)
