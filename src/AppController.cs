@@ -386,18 +386,18 @@ public class AppController : MonoBehaviour
         HTTPManager.AbortAllRequests(true);
 
         string message = "title.internet.problems";
-        AbstractUIView it = DialogFactory.CreateNotificationNoInternetConnection(TransformCanvas);
-        it.Init(new object[] { onAborted, message });
-        it.Show();
+        AbstractUIView dialog = DialogFactory.CreateNotificationNoInternetConnection(TransformCanvas);
+        dialog.Init(new object[] { onAborted, message });
+        dialog.Show();
 
         _collectionListView.RefreshCollectionsView();
     }
 
     private void DataLoader_ServerUnavailable()
     {
-        AbstractUIView it = DialogFactory.CreateServerUnavailable(TransformCanvas);
+        AbstractUIView dialog = DialogFactory.CreateServerUnavailable(TransformCanvas);
         _loaderView.Hide();
-        it.Show();
+        dialog.Show();
 
         // Stop any another requests
         HTTPManager.AbortAllRequests(true);

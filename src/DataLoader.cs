@@ -319,19 +319,19 @@ public class DataLoader
 	{
 		this._collectionsRemoval = new List<DataBase>(localArray);
 
-		List<DataBase> _collectionsAdd = new List<DataBase>(globalArray);
+		List<DataBase> collectionsAdd = new List<DataBase>(globalArray);
 
-		for (int i = 0, count_0 = globalArray.Length; i < count_0; i++)
+		for (int i = 0, globalCount = globalArray.Length; i < globalCount; i++)
 		{
 			DataBase globalItem = globalArray[i];
 
-			for (int j = 0, count_1 = localArray.Length; j < count_1; j++)
+			for (int j = 0, localCount = localArray.Length; j < localCount; j++)
 			{
 				DataBase localItem = localArray[j];
 				if (globalItem.id == localItem.id)
 				{
 
-					_collectionsAdd.Remove(globalItem);
+					collectionsAdd.Remove(globalItem);
 
 					if (!File.Exists(_pathLocalData + "/collections/" + localItem.id + "/large_icon.jpg"))
 					{
@@ -351,7 +351,7 @@ public class DataLoader
 			}
 		}
 
-		this._collectionsUpdate.AddRange(_collectionsAdd.GetRange(0, _collectionsAdd.Count));
+		this._collectionsUpdate.AddRange(collectionsAdd.GetRange(0, collectionsAdd.Count));
 	}
 
 	/// <summary>

@@ -60,9 +60,9 @@ public class GiftView : AbstractUIView {
 	{
 		_blockEmailSender = true;
 		
-		var  request = new BestHTTP.HTTPRequest(new Uri("https://admin.example/api/v1/send_email/create"), BestHTTP.HTTPMethods.Post, (request1, response) =>
+		var  request = new BestHTTP.HTTPRequest(new Uri("https://admin.example/api/v1/send_email/create"), BestHTTP.HTTPMethods.Post, (originalRequest, response) =>
 		                              {
-			if (request1.State == BestHTTP.HTTPRequestStates.Finished && response.IsSuccess == true)
+			if (originalRequest.State == BestHTTP.HTTPRequestStates.Finished && response.IsSuccess == true)
 			{
 				DialogFactory.CreateNotificationEmailSended(transform.parent).Show();
 				emailField.text = string.Empty;

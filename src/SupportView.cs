@@ -88,9 +88,9 @@ public class SupportView : AbstractUIView
 	{
 		_blockEmailSender = true;
 		
-		var  request = new BestHTTP.HTTPRequest(new Uri("https://admin.example/technical_support/create"), BestHTTP.HTTPMethods.Post, (request1, response) =>
+		var  request = new BestHTTP.HTTPRequest(new Uri("https://admin.example/technical_support/create"), BestHTTP.HTTPMethods.Post, (originalRequest, response) =>
 		{
-			if (request1.State == BestHTTP.HTTPRequestStates.Finished && response.IsSuccess == true)
+			if (originalRequest.State == BestHTTP.HTTPRequestStates.Finished && response.IsSuccess == true)
 			{
 				DialogFactory.CreateNotificationEmailSended(transform.parent).Show();
 				emailField.text = string.Empty;

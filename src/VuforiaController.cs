@@ -68,7 +68,7 @@ public class VuforiaController
 
         List<EffectData> effects = _appModel.Effects.Values.Where(x => x.collection_id == collection.id).ToList ();
 
-        List<TrackableEventHandler> _trackables = new List<TrackableEventHandler>();
+        List<TrackableEventHandler> loadedTrackables = new List<TrackableEventHandler>();
 
         _objectTracker.Stop();
 
@@ -87,9 +87,9 @@ public class VuforiaController
                     if(trackable.name == "New Game Object")
                     {
                         trackable.gameObject.name = effect.id.ToString();
-                        TrackableEventHandler _handler = trackable.gameObject.AddComponent<TrackableEventHandler>();
+                        TrackableEventHandler handler = trackable.gameObject.AddComponent<TrackableEventHandler>();
                         trackable.gameObject.AddComponent<Vuforia.TurnOffBehaviour>();
-                        _trackables.Add(_handler);
+                        loadedTrackables.Add(handler);
                     }
                 }
             }
@@ -97,7 +97,7 @@ public class VuforiaController
             // Activate the dataset:
             _objectTracker.ActivateDataSet(dataSet);
         }
-        trackables = new ReadOnlyCollection <TrackableEventHandler>(_trackables);
+        trackables = new ReadOnlyCollection <TrackableEventHandler>(loadedTrackables);
         _objectTracker.Start();
     }
 
@@ -116,10 +116,10 @@ public class VuforiaController
         foreach (TrackableBehaviour trackable in trackableBehaviours)
         {
             // We need to stop tracking, otherwise duplicate IDs will come up
-            ImageTargetBehaviour temp = trackable as ImageTargetBehaviour;
-            if (temp != null)
+            ImageTargetBehaviour imageTargetBehaviour = trackable as ImageTargetBehaviour;
+            if (imageTargetBehaviour != null)
             {
-                temp.ImageTarget.StopExtendedTracking();
+                imageTargetBehaviour.ImageTarget.StopExtendedTracking();
             }
         }
         trackables = null;
