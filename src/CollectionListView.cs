@@ -48,7 +48,7 @@ public class CollectionListView : AbstractUIView
 			else
 			{
 				path = "file:" + path;
-				var container = Instantiate(_prefab) as CollectionView;
+				var container = Instantiate(_prefab);
 				GetSpriteByUrl(path, sprite =>
 				{
 					container.SetImagePicture(sprite);
@@ -114,7 +114,6 @@ public class CollectionListView : AbstractUIView
 		if(_collectionsView == null || _collectionsView.Count == 0)
 			return;
 
-		var values = _appModel.Collections.Values.ToList();
 		foreach (var view in _collectionsView) 
 		{
             view.RefreshCollection();

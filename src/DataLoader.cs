@@ -351,7 +351,7 @@ public class DataLoader
 			}
 		}
 
-		this._collectionsUpdate.AddRange(collectionsAdd.GetRange(0, collectionsAdd.Count));
+		this._collectionsUpdate.AddRange(collectionsAdd);
 	}
 
 	/// <summary>
@@ -384,10 +384,6 @@ public class DataLoader
             return;
         }
 
-        int maxValue = _collectionsUpdate.Count;
-
-		int currentValue = 0;
-
 		foreach (var item in _collectionsUpdate)
 		{
 			DownloadCollectionAssets(item.id,
@@ -401,12 +397,10 @@ public class DataLoader
 
 				 currentAmountUpdated++;
 
-				 currentValue++;
-
 				 if (DataDownloading != null)
-					 DataDownloading((float)currentAmountUpdated / (float)amountDataToUpdate);
+					 DataDownloading((float)currentAmountUpdated / amountDataToUpdate);
 
-				 if (currentValue == maxValue)
+				 if (currentAmountUpdated == amountDataToUpdate)
 					 _isLocalDataUpdated = true;
 
 				 if (!_isLocalDataUpdated)
@@ -521,10 +515,8 @@ public class DataLoader
 	/// </summary>
 	public void DownloadEffectAssets(EffectData effect, Action<bool> onCompleted)
 	{
-		string url = string.Empty;
-		string path = string.Empty;
-
-		path = _pathLocalData + "/collections/" + effect.collection_id + "/" + effect.id;
+		string url;
+		string path = _pathLocalData + "/collections/" + effect.collection_id + "/" + effect.id;
 
 		int maxCallback = 3;
 		int currentAmount = 0;
@@ -591,11 +583,7 @@ public class DataLoader
 
 	private string GetBundleType()
 	{
-		string result = string.Empty;
-
-		result = "_android";
-
-		return result;
+		return "_android";
 	}
 	#endregion
 

@@ -34,7 +34,7 @@ public class DialogFactory {
 		rt.offsetMax = Vector2.zero;
 		rt.offsetMin = Vector2.zero;
 		
-		return EmailSendedView.GetComponent<AbstractUIView> ();
+		return EmailSendedView;
 	}
 	
 	public static AbstractUIView CreateNotificationNoInternetConnection(Transform parent)
@@ -53,7 +53,7 @@ public class DialogFactory {
 		rt.offsetMax = Vector2.zero;
 		rt.offsetMin = Vector2.zero;
 		
-		return NoInternetView.GetComponent<AbstractUIView> ();
+		return NoInternetView;
 	}
 
 	public static AbstractUIView CreateVuforiaErrorDialog(Transform parent)
@@ -71,7 +71,7 @@ public class DialogFactory {
 		rt.offsetMax = Vector2.zero;
 		rt.offsetMin = Vector2.zero;
 		
-		return VuforiaErrorView.GetComponent<AbstractUIView> ();
+		return VuforiaErrorView;
 	}
 
 	public static AbstractUIView CreateAppReview(Transform parent)
@@ -89,8 +89,8 @@ public class DialogFactory {
 		rt.offsetMin = Vector2.zero;
 		// Only this dialog is shown on creation; the others are returned hidden for the caller to
 		// show.
-		gO.GetComponent<AbstractUIView>().Show ();
-		return AppReviewView.GetComponent<AbstractUIView> ();
+		AppReviewView.Show ();
+		return AppReviewView;
 	}
 
 	public static AbstractUIView CreateServerUnavailable(Transform parent)
@@ -108,6 +108,6 @@ public class DialogFactory {
 		rt.offsetMax = Vector2.zero;
 		rt.offsetMin = Vector2.zero;
 		
-		return ServerUnavailableView.GetComponent<AbstractUIView> ();
+		return ServerUnavailableView;
 	}
 }

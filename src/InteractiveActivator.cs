@@ -92,7 +92,7 @@ public class InteractiveActivator : MonoBehaviour
     public void SetEffectTrack(bool isTracked)
     {
         _isObjectTracked = isTracked;
-        SetPanelHintVisible(_isObjectTracked ? true : false);
+        SetPanelHintVisible(_isObjectTracked);
     }
 
     private void OnDisable()

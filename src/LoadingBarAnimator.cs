@@ -18,8 +18,7 @@ public class LoadingBarAnimator : MonoBehaviour
 
 	void Update()
 	{
-		float offset = scrollSpeed * Time.deltaTime;
-		this.offset += offset;
-		_material.mainTextureOffset = new Vector2(this.offset, 0);
+		offset += scrollSpeed * Time.deltaTime;
+		_material.mainTextureOffset = new Vector2(offset, 0);
 	}
 }

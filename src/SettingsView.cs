@@ -57,14 +57,14 @@ public class SettingsView : AbstractUIView
 	{
 		SoundManager.instance.SfxVolume = Convert.ToSingle(soundToggle.GetComponent<Toggle> ().isOn);
 		
-		soundToggle.GetComponent<ToggleButtonView>().Value = soundToggle.GetComponent<Toggle> ().isOn;
+		soundToggle.Value = soundToggle.GetComponent<Toggle> ().isOn;
 	}
 	
 	public void OnMusicSwitch(bool value)
 	{
 		SoundManager.instance.MusicVolume = Convert.ToSingle(musicToggle.GetComponent<Toggle> ().isOn);
 		
-		musicToggle.GetComponent<ToggleButtonView>().Value = musicToggle.GetComponent<Toggle> ().isOn;
+		musicToggle.Value = musicToggle.GetComponent<Toggle> ().isOn;
 	}
 	
 	public void OnLanguage()
